@@ -89,7 +89,7 @@ public sealed class DynamicMeshCombiner
 
                         // Duplicates the material so materials stays aligned with meshFilters; the
                         // result loop takes materials[i] for meshFilters[i].
-                        materials.Insert(i, materials[i]);
+                        materials.Insert(meshFilters.Count - 1, materials[meshFilters.Count - 1]);
 
                         newFilterArray = new List<MeshFilter>();
 
@@ -109,12 +109,12 @@ public sealed class DynamicMeshCombiner
 
         List<GameObject> resultObjects = new List<GameObject>();
 
+        bool hasColliders = false;
+
         for (int i = 0; i < meshFilters.Count; i++)
         {
 
             CombineInstance[] combine = new CombineInstance[meshFilters[i].Length];
-
-            bool hasColliders = false;
 
             for (int z = 0; z < meshFilters[i].Length; z++)
             {

@@ -23,8 +23,7 @@ public sealed class Mathp
     public static float LerpAngle(float a, float b, float t)
     {
         t = Clamp01(t);
-        // The cast rounds toward zero, so a negative b - a is not brought into 0 to 360; the
-        // result can differ from LerpAngleUnclamped.
+        // The floor brings b - a into 0 to 360, as LerpAngleUnclamped does.
         float num = b - a - (float)FloorToInt((b - a) / 360) * 360;
         if (num > 180f)
         {
@@ -68,28 +67,24 @@ public sealed class Mathp
         return value;
     }
 
-    /// <summary>
-    /// A cast rounds toward zero, so for negative values this is not a floor: -1.5 gives -1.
-    /// </summary>
     public static int FloorToInt(float value)
     {
-        return (int)value;
+        return (int)System.Math.Floor(value);
     }
 
     public static int CeilToInt(float value)
     {
-        // Always adds one, even to whole numbers: 2.0 gives 3.
-        return (int)value + 1;
+        return (int)System.Math.Ceiling(value);
     }
 
     public static float Floor(float value)
     {
-        return (int)value;
+        return (float)System.Math.Floor(value);
     }
 
     public static float Ceil(float value)
     {
-        return (int)value + 1;
+        return (float)System.Math.Ceiling(value);
     }
 
     public static Vector3 MultiplyVector3(Vector3 a, float b)

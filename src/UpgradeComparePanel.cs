@@ -39,10 +39,13 @@ public class UpgradeComparePanel : MonoBehaviour {
             compareIcon.sprite = equalSprite;
 
         }
+        else if (value.value2 > value.value1)
+        {
+            compareIcon.sprite = largerSprite;
+        }
         else
         {
-            // Any difference shows largerSprite.
-            compareIcon.sprite = largerSprite;
+            compareIcon.sprite = smallerSprite;
         }
     }
 }
