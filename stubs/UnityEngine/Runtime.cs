@@ -119,7 +119,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Player.Print("log: " + message);
         public static void LogWarning(object message) => Player.Print("warning: " + message);
         public static void LogError(object message, Object context) => Player.Print("error: " + message);
     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -57,6 +58,22 @@ public abstract class Harness
         .SelectMany(t => t.gameObject.GetComponentsInChildren<Transform>(true)).First(t => t.name == name).gameObject;
 
     protected static string TextOf(string name) => Named(name).GetComponent<Text>().text;
+
+    // Sends an enemy along a path, as Map does for a wave; without a path it stands still.
+    protected static AI Spawn(int enemy, Vector3 at, params Vector3[] path)
+    {
+        var ai = Object.Instantiate(Scenes.enemies[enemy]).GetComponent<AI>();
+        ai.transform.position = at;
+        ai.wayPoints = path;
+        ai.enabled = path.Length > 0;
+        UnitManager.instance.registerEnemy(ai.GetComponent<HealthComponent>());
+        return ai;
+    }
+
+    protected static Vector3 At(string tile) => Named(tile).transform.position;
+
+    protected static float Health(Component enemy) =>
+        (float)typeof(HealthComponent).GetField("health", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(enemy.GetComponent<HealthComponent>());
 
     // Places the nth tower of the building list on a tile.
     protected Tower Build(int n, string tile)
