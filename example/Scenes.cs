@@ -126,8 +126,7 @@ public static class Scenes
             for (int z = 0; z < 10; z++)
             {
                 bool ground = onPath.Contains((x, z));
-                var t = Obj($"Tile_{x}_{z}", map.transform, Cell((x, z)), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
-                if (!ground) t.AddComponent<Tile>();
+                var t = Obj($"Tile_{x}_{z}", map.transform, Cell((x, z)), typeof(Tile), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
                 t.layer = LayerMask.NameToLayer(ground ? "Ground" : "Surface");
                 t.GetComponent<BoxCollider>().center = new Vector3(0, -0.05f, 0);
                 t.GetComponent<BoxCollider>().size = new Vector3(2, 0.1f, 2);

@@ -56,10 +56,7 @@ namespace UnityEngine
         public bool useGravity = true;
     }
 
-    public sealed class Collision
-    {
-        public Collider collider;
-    }
+    public sealed class Collision { }
 
     public struct Ray
     {
