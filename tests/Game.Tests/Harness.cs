@@ -32,9 +32,9 @@ public abstract class Harness
     }
 
     // Starts a battle as the play panel would.
-    protected void Battle(int coins = 500, int biome = 0, float difficulty = 1)
+    protected void Battle(int coins = 500)
     {
-        (BattleData.mapPrefab, BattleData.startCoins, BattleData.biome, BattleData.difficulty) = (Scenes.maps[0], coins, biome, difficulty);
+        (BattleData.mapPrefab, BattleData.startCoins, BattleData.biome, BattleData.difficulty) = (Scenes.maps[0], coins, 0, 1);
         Start("TestingScene");
     }
 
