@@ -83,7 +83,7 @@ public sealed class DynamicMeshCombiner
                     // 25000, 25000 and 20000 vertices give chunks of two meshes and one mesh.
                     if (verticeTotal >= 60000)
                     {
-                        verticeTotal = 0;
+                        verticeTotal = distinctMaterialObjectLists[i][d].GetComponent<MeshFilter>().sharedMesh.vertices.Length;
 
                         meshFilters.Add(newFilterArray.ToArray());
 
@@ -211,7 +211,7 @@ public sealed class DynamicMeshCombiner
                 if (colliderAmount >= 60000)
                 {
                     distinctClusterObjectLists.Add(newList.ToArray());
-                    colliderAmount = 0;
+                    colliderAmount = sourceObjects[b].GetComponent<MeshCollider>().sharedMesh.vertices.Length;
                     newList = new List<GameObject>();
                 }
 

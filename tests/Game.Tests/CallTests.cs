@@ -48,9 +48,11 @@ public class CallTests : Harness
     [Fact]
     public void GroupsSplitIntoChunksUnder60000VerticesKeepTheirMaterialsAndColliders()
     {
-        var sources = new[] { a, a, b, b }.Select(m => Piece(Strip(35000), Vector3.zero, true, m)).ToArray();
+        var sources = new[] { a, a, a, b, b }.Select(m => Piece(Strip(35000), Vector3.zero, true, m)).ToArray();
         var result = DynamicMeshCombiner.combineObjects(sources, new GameObject("Parent"), false, false, false, false, true);
-        Assert.Equal(new[] { ("A", 35000, true), ("A", 35000, true), ("B", 35000, true), ("B", 35000, true) }, result.Select(Summary));
+        Assert.Equal(new[] { ("A", 35000, true), ("A", 35000, true), ("A", 35000, true), ("B", 35000, true), ("B", 35000, true) }, result.Select(Summary));
+        var colliders = DynamicMeshCombiner.combineMeshCollidersComplex(sources, new GameObject("Parent"));
+        Assert.All(colliders, c => Assert.Equal(35000, c.GetComponent<MeshCollider>().sharedMesh.vertices.Length));
     }
 
     [Fact]
