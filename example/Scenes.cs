@@ -152,6 +152,7 @@ public static class Scenes
         ai.damage = damage;
         ai.coins = coins;
         g.GetComponent<Rigidbody>().useGravity = false;
+        g.GetComponent<Rigidbody>().drag = 120;
         g.GetComponent<HealthComponent>().maxHealth = health;
         var box = g.GetComponent<BoxCollider>();
         box.isTrigger = true;

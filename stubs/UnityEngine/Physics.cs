@@ -54,6 +54,8 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity;
         public bool useGravity = true;
+        // Linear damping: how much of its speed the body loses each second.
+        public float drag;
     }
 
     public sealed class Collision { }

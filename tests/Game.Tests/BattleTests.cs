@@ -138,6 +138,9 @@ public class BattleTests : Harness
         Type("wait 1");
         Assert.InRange(walker.deactivatedTimer, 0.5f, 2);
         Assert.False(walker.GetComponent<Animator>().enabled);
+        var stop = walker.transform.position;
+        Type("wait 0.5");
+        Assert.InRange(Vector3.Distance(stop, walker.transform.position), 0, 0.2f);
 
         Build(3, "Tile_0_0");
         var a = Spawn(1, new Vector3(-7, 0, -5));
