@@ -54,7 +54,7 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity;
         public bool useGravity = true;
-        // Linear damping: how much of its speed the body loses each second.
+        // Linear damping: the higher it is, the faster the body slows down.
         public float drag;
     }
 
