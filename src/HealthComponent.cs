@@ -19,6 +19,10 @@ public class HealthComponent : MonoBehaviour
 
     public void addDamage(float damage, bool ignoreCoins = false)
     {
+        // Destroy is deferred, so a hit after the killing one in the same frame pays nothing more.
+        if (health <= 0)
+            return;
+
         health -= damage;
         if (health <= 0)
         {

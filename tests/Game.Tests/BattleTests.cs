@@ -108,6 +108,10 @@ public class BattleTests : Harness
         Type("wait 4");
         Assert.True(goblin == null);
         Assert.Equal(3, Coins.coins);
+        var hit = Spawn(0, new Vector3(20, 0, 20)).GetComponent<HealthComponent>();
+        hit.addDamage(100);
+        hit.addDamage(100);
+        Assert.Equal(6, Coins.coins);
     }
 
     [Fact]
