@@ -80,8 +80,9 @@ public sealed class DynamicMeshCombiner
                     verticeTotal += distinctMaterialObjectLists[i][d].GetComponent<MeshFilter>().sharedMesh.vertices.Length;
 
                     // The object that crosses the limit opens the next chunk. Example: meshes of
-                    // 25000, 25000 and 20000 vertices give chunks of two meshes and one mesh.
-                    if (verticeTotal >= 60000)
+                    // 25000, 25000 and 20000 vertices give chunks of two meshes and one mesh. An
+                    // empty chunk is never closed, so a large first mesh makes a chunk of its own.
+                    if (verticeTotal >= 60000 && newFilterArray.Count > 0)
                     {
                         verticeTotal = distinctMaterialObjectLists[i][d].GetComponent<MeshFilter>().sharedMesh.vertices.Length;
 
@@ -122,7 +123,7 @@ public sealed class DynamicMeshCombiner
                 combine[z] = new CombineInstance
                 {
                     mesh = meshFilters[i][z].sharedMesh,
-                    transform = meshFilters[i][z].transform.root.worldToLocalMatrix * meshFilters[i][z].transform.localToWorldMatrix
+                    transform = parent.transform.worldToLocalMatrix * meshFilters[i][z].transform.localToWorldMatrix
                 };
 
                 // Collider presence is checked only for the first chunk, and the last source in it
@@ -208,7 +209,7 @@ public sealed class DynamicMeshCombiner
 
                 colliderAmount += sourceObjects[b].GetComponent<MeshCollider>().sharedMesh.vertices.Length;
 
-                if (colliderAmount >= 60000)
+                if (colliderAmount >= 60000 && newList.Count > 0)
                 {
                     distinctClusterObjectLists.Add(newList.ToArray());
                     colliderAmount = sourceObjects[b].GetComponent<MeshCollider>().sharedMesh.vertices.Length;
@@ -238,7 +239,7 @@ public sealed class DynamicMeshCombiner
                 combine[z] = new CombineInstance
                 {
                     mesh = distinctClusterObjectLists[i][z].GetComponent<MeshCollider>().sharedMesh,
-                    transform = distinctClusterObjectLists[i][z].transform.root.worldToLocalMatrix * distinctClusterObjectLists[i][z].transform.localToWorldMatrix
+                    transform = parent.transform.worldToLocalMatrix * distinctClusterObjectLists[i][z].transform.localToWorldMatrix
                 };
 
             }
@@ -270,7 +271,7 @@ public sealed class DynamicMeshCombiner
     /// Splits multi-material sources into one object per submesh, then combines everything. Sources
     /// without a MeshRenderer are dropped.
     /// </summary>
-    public static GameObject[] combineObjectsComplex(GameObject[] sourceObjects, GameObject parent, bool destroySource, bool deactivateSource, bool deactivateRenderer, bool deactivateFilter, bool addCollider)
+    public static GameObject[] combineObjectsComplex(GameObject[] sourceObjects, GameObject parent, bool destroySource, bool deactivateSource, bool deactivateRenderer, bool deactivateCollider, bool addCollider)
     {
 
         List<GameObject> finalObjects = new List<GameObject>();
@@ -299,7 +300,7 @@ public sealed class DynamicMeshCombiner
 
         }
 
-        return combineObjects(finalObjects.ToArray(), parent, destroySource, deactivateSource, deactivateRenderer, deactivateFilter, addCollider);
+        return combineObjects(finalObjects.ToArray(), parent, destroySource, deactivateSource, deactivateRenderer, deactivateCollider, addCollider);
 
 
     }

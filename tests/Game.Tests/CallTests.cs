@@ -38,7 +38,7 @@ public class CallTests : Harness
         var sources = new[] { Piece(Strip(3), Vector3.zero, false, a), Piece(Strip(3), new Vector3(0, 0, 5), false, a), Piece(Strip(4), Vector3.zero, false, b) };
         var result = DynamicMeshCombiner.combineObjects(sources, parent, true, false, false, false, false);
         Assert.Equal(new[] { ("A", 6, false), ("B", 4, false) }, result.Select(Summary));
-        Assert.Equal(new Vector3(2, 0, 5), result[0].GetComponent<MeshFilter>().sharedMesh.vertices[5]);
+        Assert.Equal(new Vector3(12, 0, 5), result[0].GetComponent<MeshFilter>().sharedMesh.vertices[5]);
         Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, result[0].GetComponent<MeshFilter>().sharedMesh.triangles);
         Assert.All(result, r => Assert.Same(parent.transform, r.transform.parent));
         Type("wait 0.05");
@@ -65,6 +65,7 @@ public class CallTests : Harness
 
         var colliders = DynamicMeshCombiner.combineMeshCollidersComplex(new[] { Piece(Strip(3), Vector3.zero, true, a), Piece(Strip(5), Vector3.zero, true, b) }, parent);
         Assert.Equal(8, colliders.Single().GetComponent<MeshCollider>().sharedMesh.vertices.Length);
+        Assert.Equal(new Vector3(10, 0, 0), colliders.Single().GetComponent<MeshCollider>().sharedMesh.vertices[3]);
     }
 
     [Fact]
