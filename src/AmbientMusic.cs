@@ -17,14 +17,14 @@ public class AmbientMusic : MonoBehaviour
     float timer;
 
     /// <summary>
-    /// Only the first instance keeps the static reference; a duplicate removes only this component,
-    /// and its GameObject is still kept across scene loads.
+    /// Only the first instance keeps the static reference; a duplicate is destroyed with its
+    /// GameObject, so no copy piles up across scene loads.
     /// </summary>
     void Awake()
     {
         if (instance != null)
         {
-            Destroy(this);
+            Destroy(gameObject);
         }
         else
         {
@@ -91,7 +91,9 @@ public class AmbientMusic : MonoBehaviour
         catch
         {
             Debug.LogWarning("Ambient Music Error occured, try again to set clip in 30 seconds");
-            // Any failure, such as an empty audioClips array, retries after 30 seconds.
+            // Any failure, such as an empty audioClips array, retries after 30 seconds; the timer
+            // waits for that retry, so Update does not try again every frame.
+            timer = Mathf.Infinity;
             Invoke("nextAudioClip", 30);
         }
     }

@@ -29,7 +29,7 @@ public class Projectile : MonoBehaviour {
 
 			// With lastPos still at zero, no target was ever seen.
 			if(lastPos == Vector3.zero){
-				Destroy(this);
+				Destroy(gameObject);
 			}
 
 			Vector3 _lastPos = lastPos;

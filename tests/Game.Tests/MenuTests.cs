@@ -151,6 +151,7 @@ public class MenuTests : Harness
         Type("key Escape", "click BackToMenu", "wait 0.1");
         Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Single(Object.FindObjectsOfType<AmbientMusic>());
+        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "AmbientMusic");
     }
 
     [Fact]
